@@ -1,0 +1,225 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Reflection;
+using System.Runtime.InteropServices.ComTypes;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace Refetched
+{
+  [GeneratedCodeAttribute("TlbImp", "11.0.50727.1")]
+  [TypeLibType(TypeLibTypeFlags.FHidden)]
+  internal sealed partial class ISysDetectCallSite_EventProvider : ISysDetectCallSite_Event, IDisposable
+  {
+    private IConnectionPointContainer m_ConnectionPointContainer;
+    private ArrayList m_aEventSinkHelpers;
+    private IConnectionPoint m_ConnectionPoint;
+
+    private void Init()
+    {
+      IConnectionPoint ppCP = null;
+      Guid guid = new Guid(new byte[16]
+      {
+        (byte) 215,
+        (byte) 235,
+        (byte) 233,
+        (byte) 88,
+        (byte) 105,
+        (byte) 66,
+        (byte) 161,
+        (byte) 64,
+        (byte) 184,
+        (byte) 148,
+        (byte) 176,
+        (byte) 183,
+        (byte) 49,
+        (byte) 199,
+        (byte) 129,
+        (byte) 75
+      });
+      this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
+      this.m_ConnectionPoint = (IConnectionPoint) ppCP;
+      this.m_aEventSinkHelpers = new ArrayList();
+    }
+
+    public void add_OnWindowsUpdate(ISysDetectCallSite_OnWindowsUpdateEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_ConnectionPoint == null)
+          this.Init();
+        ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
+        int pdwCookie;
+        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        callSiteSinkHelper.m_dwCookie = pdwCookie;
+        callSiteSinkHelper.m_OnWindowsUpdateDelegate = handler;
+        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    public void remove_OnWindowsUpdate(ISysDetectCallSite_OnWindowsUpdateEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_aEventSinkHelpers == null)
+          return;
+        int count = this.m_aEventSinkHelpers.Count;
+        int index = 0;
+        if (0 >= count)
+          return;
+        ISysDetectCallSite_SinkHelper aEventSinkHelper;
+        while (true)
+        {
+          aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
+          if (aEventSinkHelper.m_OnWindowsUpdateDelegate != null && aEventSinkHelper.m_OnWindowsUpdateDelegate.Equals((object) handler))
+            break;
+          ++index;
+          if (index >= count)
+            return;
+        }
+        this.m_aEventSinkHelpers.RemoveAt(index);
+        this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
+        if (count > 1)
+          return;
+        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+        this.m_ConnectionPoint = (IConnectionPoint) null;
+        this.m_aEventSinkHelpers = (ArrayList) null;
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    public void add_OnInstallation(ISysDetectCallSite_OnInstallationEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_ConnectionPoint == null)
+          this.Init();
+        ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
+        int pdwCookie;
+        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        callSiteSinkHelper.m_dwCookie = pdwCookie;
+        callSiteSinkHelper.m_OnInstallationDelegate = handler;
+        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    public void remove_OnInstallation(ISysDetectCallSite_OnInstallationEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_aEventSinkHelpers == null)
+          return;
+        int count = this.m_aEventSinkHelpers.Count;
+        int index = 0;
+        if (0 >= count)
+          return;
+        ISysDetectCallSite_SinkHelper aEventSinkHelper;
+        while (true)
+        {
+          aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
+          if (aEventSinkHelper.m_OnInstallationDelegate != null && aEventSinkHelper.m_OnInstallationDelegate.Equals((object) handler))
+            break;
+          ++index;
+          if (index >= count)
+            return;
+        }
+        this.m_aEventSinkHelpers.RemoveAt(index);
+        this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
+        if (count > 1)
+          return;
+        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+        this.m_ConnectionPoint = (IConnectionPoint) null;
+        this.m_aEventSinkHelpers = (ArrayList) null;
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    public void add_OnFileChanged(ISysDetectCallSite_OnFileChangedEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_ConnectionPoint == null)
+          this.Init();
+        ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
+        int pdwCookie;
+        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        callSiteSinkHelper.m_dwCookie = pdwCookie;
+        callSiteSinkHelper.m_OnFileChangedDelegate = handler;
+        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    public void remove_OnFileChanged(ISysDetectCallSite_OnFileChangedEventHandler handler)
+    {
+      Monitor.Enter((object) this);
+      try
+      {
+        if (this.m_aEventSinkHelpers == null)
+          return;
+        int count = this.m_aEventSinkHelpers.Count;
+        int index = 0;
+        if (0 >= count)
+          return;
+        ISysDetectCallSite_SinkHelper aEventSinkHelper;
+        while (true)
+        {
+          aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
+          if (aEventSinkHelper.m_OnFileChangedDelegate != null && aEventSinkHelper.m_OnFileChangedDelegate.Equals((object) handler))
+            break;
+          ++index;
+          if (index >= count)
+            return;
+        }
+        this.m_aEventSinkHelpers.RemoveAt(index);
+        this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
+        if (count > 1)
+          return;
+        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+        this.m_ConnectionPoint = (IConnectionPoint) null;
+        this.m_aEventSinkHelpers = (ArrayList) null;
+      }
+      finally
+      {
+        Monitor.Exit((object) this);
+      }
+    }
+
+    [DebuggerNonUserCode]
+    public ISysDetectCallSite_EventProvider(object RCWObject)
+    {
+      this.m_ConnectionPointContainer = (IConnectionPointContainer) RCWObject;
+    }
+
+    [DebuggerNonUserCode]
+    public void Dispose()
+    {
+      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke((object) this, null);
+      GC.SuppressFinalize((object) this);
+    }
+  }
+}
