@@ -31,6 +31,18 @@ namespace Refetched
 		[DispId(52)]
 		public virtual extern void SetAutoParam([In] ReAutoType type, [In] int nDays, [In] int nTimeHour, [In] int nTimeMinutes);
 
+		[DispId(53)]
+		public virtual extern int MaxRpCount { [DispId(53)] [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+		[DispId(54)]
+		public virtual extern string Password { [DispId(54)] [MethodImpl(MethodImplOptions.InternalCall)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+		[DispId(55)]
+		public virtual extern REF_CONF_RM Remode { [DispId(55)] [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+		[DispId(56)]
+		public virtual extern int ProtectAreaWarningScale { [DispId(56)] [MethodImpl(MethodImplOptions.InternalCall)] get; [DispId(56)] [MethodImpl(MethodImplOptions.InternalCall)] [param: In] set; }
+
 		/// <summary>
 		/// nStateKey is optional and may be omitted.
 		/// </summary>

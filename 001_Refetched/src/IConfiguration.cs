@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Refetched
 {
     /// <summary>
-    /// Dual interface for configuration; its DispIds leave gaps (52 to 59), and these numbers must
+    /// Dual interface for configuration; its DispIds leave a gap (57 and 58), and these numbers must
     /// stay matched to ConfigurationClass.
     /// </summary>
     [ComImport]
@@ -27,6 +27,27 @@ namespace Refetched
         [DispId(52)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void SetAutoParam([In] ReAutoType type, [In] int nDays, [In] int nTimeHour, [In] int nTimeMinutes);
+
+        /// <summary>
+        /// How many recovery points the edition keeps, the baseline included.
+        /// </summary>
+        [DispId(53)]
+        int MaxRpCount { [DispId(53)] [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+        /// <summary>
+        /// The administrator password; it can be set, not read back.
+        /// </summary>
+        [DispId(54)]
+        string Password { [DispId(54)] [MethodImpl(MethodImplOptions.InternalCall)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        [DispId(55)]
+        REF_CONF_RM Remode { [DispId(55)] [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+        /// <summary>
+        /// Percentage of free space on the protected partitions below which the user is warned.
+        /// </summary>
+        [DispId(56)]
+        int ProtectAreaWarningScale { [DispId(56)] [MethodImpl(MethodImplOptions.InternalCall)] get; [DispId(56)] [MethodImpl(MethodImplOptions.InternalCall)] [param: In] set; }
 
         [DispId(59)]
         [MethodImpl(MethodImplOptions.InternalCall)]
