@@ -20,7 +20,7 @@ namespace WindowsUpdateStatusChanger
             Application.SetCompatibleTextRenderingDefault(false);
             
             // Any state other than REF_S_DONE is treated as not installed.
-            if (RefetNet.Instance.State != Refetched.REF_STATUS.REF_S_DONE)
+            if (RefetNet.Instance.State != Refetched.REF_STATE.REF_S_DONE)
             {
                 MessageBox.Show(null, "SmartRecovery is not installed!", "SmartRecovery", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();

@@ -497,7 +497,7 @@ namespace SmartRecoveryCommandLineTool
 
                 // Checked here during parsing so that an uninstalled product is reported before
                 // Main's own state check runs.
-                if (refetNetTmp.State == RefetNet.RecoveryState.RefetNetNotInstalled)
+                if (refetNetTmp.State != REF_STATE.REF_S_DONE)
                 {
                     log.Info(new RefetMessage().GetMessage(RefetMessage.BackgroundRefetNotInstalled));
                     throw new Exception(new RefetMessage().GetMessage(RefetMessage.BackgroundRefetNotInstalled));
@@ -532,7 +532,7 @@ namespace SmartRecoveryCommandLineTool
 
                 try
                 {
-                    string defVersion = SmartRecoveryNet.RefetNet.Instance.RefetVersion;
+                    string defVersion = SmartRecoveryNet.RefetNet.Instance.VersionInfo;
                     string readVersion = SmartRecoveryCommandLineTool.Helpers.DllHepler.GetVersion(defVersion); // get dll version using function from dll
                     log.Info(readVersion);
                     // Version is handled entirely during parsing: the process exits here with 0 or

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using log4net;
 using log4net.Config;
-using SmartRecoveryCommandLineTool.Operations;
 using System.Security;
 using System.Diagnostics;
 
@@ -12,7 +11,6 @@ using SmartRecoveryNet.Exceptions;
 using SmartRecoveryCommandLineTool;
 using SmartRecoveryCommandLineTool.Helpers;
 using TheCodeKing.Net.Messaging;
-using SmartRecoveryCommandLineTool.OuterTrayCommunication;
 using Refetched;
 
 
@@ -292,15 +290,15 @@ namespace SmartRecoveryCommandLineTool
         {
             if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Baseline)
             {
-                refetNet.Restore(RefetNet.RestoreSpecialKeys.RefetNetBaseline, !cmdLine.NoRestart);
+                refetNet.Restore(RefetNet.RestoreSpecialKeys.ToBaseline, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Latest)
             {
-                refetNet.Restore(RefetNet.RestoreSpecialKeys.RefetNetLatest, !cmdLine.NoRestart);
+                refetNet.Restore(RefetNet.RestoreSpecialKeys.ToLatest, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Current)
             {
-                refetNet.Restore(RefetNet.RestoreSpecialKeys.RefetNetCurrent, !cmdLine.NoRestart);
+                refetNet.Restore(RefetNet.RestoreSpecialKeys.ToCurrent, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Other)
             {
@@ -461,15 +459,15 @@ namespace SmartRecoveryCommandLineTool
         {
             if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Baseline)
             {
-                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.RefetNetBaseline, !cmdLine.NoRestart);
+                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.ToBaseline, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Latest)
             {
-                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.RefetNetLatest, !cmdLine.NoRestart);
+                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.ToLatest, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Current)
             {
-                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.RefetNetCurrent, !cmdLine.NoRestart);
+                refetNet.Uninstall(RefetNet.RestoreSpecialKeys.ToCurrent, !cmdLine.NoRestart);
             }
             else if (cmdLine.RestoreTo == CommandLineOptions.EnumRestoreTo.Other)
             {
