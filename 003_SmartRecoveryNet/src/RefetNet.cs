@@ -714,6 +714,7 @@ namespace SmartRecoveryNet
 
         public void ResetBaseline(bool bRestart)
         {
+            ResetBaseline(GetCurrentSnapshotKey(), bRestart);
         }
 
         public void ResetBaseline(int reKey, bool bRestart)

@@ -28,7 +28,7 @@ namespace WindowsUpdateStatusChanger
             }
 
             // The tool is resolved next to this executable, not from the working directory.
-            String currentPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            String currentPath = Application.StartupPath;
             String WinUpdateSrvFullPath = Path.Combine(currentPath, "WinUpdateSrv.exe");
             
             CommandLineOptions.Instance.ParseCommandLine();
