@@ -281,7 +281,7 @@ namespace SmartRecoveryCommandLineTool
         /// <summary>
         /// Options may appear together; the if/else chain below sets the precedence: help, restore,
         /// register, detect update, schedule get, baseline, change password, schedule, snapshot
-        /// list, warning level, uninstall, version.
+        /// list, warning level, uninstall, take snapshot, version.
         /// </summary>
         public void ParseCommandLine()
         {
@@ -526,6 +526,10 @@ namespace SmartRecoveryCommandLineTool
                 else 
                     restoreTo = "current";
                        
+            }
+            else if (action == "takesnapshot")
+            {
+                recOperation = EnumRecOperation.TakeSnapshot;
             }
             else if (action == "version")
             {

@@ -375,7 +375,7 @@ namespace SmartRecoveryCommandLineTool
             }
             else if (cmdLine.ScheduleMode == CommandLineOptions.EnumScheduleMode.Restart)
             {
-                refetNet.Schedule(REF_CONF_RM.REF_CONF_RM_AUTO);
+                refetNet.Schedule(REF_CONF_RM.REF_CONF_RM_AUTO, ReAutoType.ReA_Restart, 0, 0, 0);
             }
              else if (cmdLine.ScheduleMode == CommandLineOptions.EnumScheduleMode.Disable)
              {
