@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 // The stand-ins keep their state in the folder that SMARTRECOVERY_STUBS names, for this process too:
