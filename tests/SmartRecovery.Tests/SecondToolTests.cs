@@ -26,6 +26,8 @@ namespace SmartRecovery.Tests
             Assert.Equal(1, RecoveryModuleState.Load().CurrentRp);
             Assert.Equal(0, Run(Tool2, "-baseline=x", "-crm=update", "-password=").Item1);
             Assert.Equal(0, RecoveryModuleState.Load().CurrentRp);
+            Assert.Equal(0, Run(Tool2, "-restore", "-restoreToSnapshot=A", "-password=").Item1);
+            Assert.Equal(1, RecoveryModuleState.Load().CurrentRp);
             Assert.Equal(0, Run(Tool2, "-setSchedule", "-logon=5", "-password=").Item1);
             Assert.Contains("Auto restore", Run(Tool2, "-scheduleGet").Item2);
             Assert.Equal(0, Run(Tool2, "-password=", "-warninglevel", "20").Item1);
@@ -33,7 +35,8 @@ namespace SmartRecovery.Tests
             Assert.Equal(0, Run(Tool2, "-changepass", "-newpass=abc", "-password=").Item1);
             Assert.Equal(2, Run(Tool2, "-register", "-orgname=X", "-serialcode=Y").Item1);
             Assert.Equal(1, Run(Tool2, "-help").Item1);
-            Assert.Equal(0, Run(Tool2, "-uninstall", "-password=abc").Item1);
+            Assert.Equal(0, Run(Tool2, "-uninstall", "-uninstallToBase", "-password=abc").Item1);
+            Assert.Equal(0, RecoveryModuleState.Load().CurrentRp);
             Assert.Equal(4, Run(Tool2, "-snapshotslist").Item1);
         }
 

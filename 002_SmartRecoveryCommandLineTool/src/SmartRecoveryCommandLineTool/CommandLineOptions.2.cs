@@ -320,9 +320,7 @@ namespace SmartRecoveryCommandLineTool
             // restore options
             opts.Add("restore", "", val => restore = true);
             opts.Add("restoreToLatest", "", val => restoreToLatest = true);
-            // The snapshot name given here is not stored, so SnapshotName stays empty unless
-            // takesnapshot also set it.
-            opts.Add("restoreToSnapshot=", "", val => restoreToSnapshot = true); // "Other" select use in gui
+            opts.Add("restoreToSnapshot=", "", val => { restoreToSnapshot = true; this.snapshotName = val; }); // "Other" select use in gui
             opts.Add("restoreToBase", "", val => restoreToBase = true);
             opts.Add("restoreToCurrent", "", val => restoreToCurrent = true);
             opts.Add("noRestart", "", val => noRestart = true);
@@ -356,11 +354,9 @@ namespace SmartRecoveryCommandLineTool
             opts.Add("lockSnapshot", "", val => { action = "takesnapshot"; this.lockSnapshot = true; });
 
             opts.Add("uninstall", "", val => uninstall = true);
-            // Options without "=" pass the option name or null as their value, never "baseline" or
-            // "latest", so uninstall ends up with the Current target for these.
-            opts.Add("uninstallLatest", "", val => uninstallUseCurrent = val);
-            opts.Add("uninstallToSnapshot=", "", val => uninstallUseCurrent = val);
-            opts.Add("uninstallToBase", "", val => uninstallUseCurrent = val);
+            opts.Add("uninstallLatest", "", val => uninstallUseCurrent = "latest");
+            opts.Add("uninstallToSnapshot=", "", val => { uninstallUseCurrent = "snapshot"; this.snapshotName = val; });
+            opts.Add("uninstallToBase", "", val => uninstallUseCurrent = "baseline");
 
             opts.Add("register", "", val => action = "register");
             opts.Add("orgname=", "", val => this.orgName = val);
