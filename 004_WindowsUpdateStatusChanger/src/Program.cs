@@ -65,7 +65,7 @@ namespace WindowsUpdateStatusChanger
                     bool exited = p.WaitForExit(20000);
                     // -1 marks a tool that did not exit within 20 seconds.
                     int exitCode = exited ? p.ExitCode : -1;
-                    if(exited) //Success
+                    if(exited && exitCode == 0) //Success
                     {
                         if (CommandLineOptions.Instance.Enable)
                         {
@@ -77,7 +77,7 @@ namespace WindowsUpdateStatusChanger
                         else
                             MessageBox.Show(null, "Operation succeed!", "SmartRecovery", MessageBoxButtons.OK, MessageBoxIcon.Information); 
                     }
-                    else //Timeout
+                    else //Failure or timeout
                     {
                         MessageBox.Show(null, "Operation failed!\nError code: " + exitCode, "SmartRecovery", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }

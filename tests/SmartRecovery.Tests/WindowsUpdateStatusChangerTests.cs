@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using OUTPROCSITELib;
 using Refetched;
 using Xunit;
@@ -30,6 +32,15 @@ namespace SmartRecovery.Tests
             Assert.Equal(1, RunChanger("Return", "--enablewu"));
             Assert.Equal("enablewu", Read("winupdatesrv.txt"));
             Assert.Equal("ms-settings:windowsupdate", Read("settings.txt"));
+        }
+
+        [Fact]
+        public void AToolThatFailsIsReportedAndOpensNoSettingsPage()
+        {
+            // With a folder where its file goes, the WinUpdateSrv stand-in can't record and exits 1.
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("SMARTRECOVERY_STUBS"), "winupdatesrv.txt"));
+            Assert.Equal(1, RunChanger("Return", "--enablewu"));
+            Assert.Equal("", Read("settings.txt"));
         }
 
         [Fact]
