@@ -26,8 +26,8 @@ namespace SmartRecoveryNet
         private const string ORG_SETUP_PRM_GUID = "{4CB8EC5A-E76E-4139-B65B-EDE3B4620800}";
 
         /// <summary>
-        /// Baseline names that UpdateBaseline passes to Save. The "-Acti" name is tried only after
-        /// the first one is reported as not found.
+        /// Baseline names that UpdateBaseline passes to Save. The "-Acti" name is tried only when
+        /// no point has the first one.
         /// </summary>
         private const string BASELINE_NAME = "First Setup";
         private const string BASELINE_NAME_ACTI = "First Setup-Acti";
@@ -51,6 +51,7 @@ namespace SmartRecoveryNet
         }
 
         private static RefetNet instance;
+        private static readonly object instanceLock = new object();
 
         private int _initRefetClassIteration;
 
@@ -99,9 +100,12 @@ namespace SmartRecoveryNet
         {
             get
             {
-                if (instance == null)
-                    instance = new RefetNet();
-                return instance;
+                lock (instanceLock)
+                {
+                    if (instance == null)
+                        instance = new RefetNet();
+                    return instance;
+                }
             }
             set { instance = value; }
         }
@@ -115,7 +119,7 @@ namespace SmartRecoveryNet
         /// <summary>
         /// Each read waits up to 20 s for the ready event, then probes the connection. A
         /// not-installed error becomes RefetNetExceptionNotInstalled, an RPC error triggers a full
-        /// reconnect, and any other failure yields null.
+        /// reconnect, and any other failure is logged and rethrown.
         /// </summary>
         public Refetched.IRefetch Refet
         {
@@ -159,12 +163,12 @@ namespace SmartRecoveryNet
                         }
                     }
                     log.Error(exception);
-                    return null;
+                    throw;
                 }
                 catch (Exception e)
                 {
                     log.Error(e);
-                    return null;
+                    throw;
                 }
             }
         }
@@ -426,14 +430,17 @@ namespace SmartRecoveryNet
                             log.Debug(comException);
                         }
                     }
-                    catch (InvalidCastException)
+                    catch (InvalidCastException castException)
                     {
+                        log.Debug(castException);
                     }
-                    catch (ArgumentException)
+                    catch (ArgumentException argumentException)
                     {
+                        log.Debug(argumentException);
                     }
-                    catch (Exception)
+                    catch (Exception otherException)
                     {
+                        log.Debug(otherException);
                     }
                     finally
                     {
@@ -499,6 +506,7 @@ namespace SmartRecoveryNet
             // Bounded wait: the restarted program may keep running, so this returns after at most
             // 12 s.
             process.WaitForExit(12000);
+            process.Dispose();
         }
 
         /// <summary>
@@ -530,6 +538,7 @@ namespace SmartRecoveryNet
             process.StartInfo.Arguments = string.Format("{0} {1}", "start", "\"OutProcSite\"");
             process.Start();
             process.WaitForExit();
+            process.Dispose();
         }
 
         /// <summary>
@@ -690,13 +699,14 @@ namespace SmartRecoveryNet
         }
 
         /// <summary>
-        /// If Save raises RefetNetExceptionSnapshotNotFound for "First Setup", the update is tried
-        /// once more under "First Setup-Acti". Any other exception leaves at once.
+        /// If no point is named "First Setup" (RefetNetExceptionSnapshotNotFound), the update is
+        /// tried once more under "First Setup-Acti". Any other exception leaves at once.
         /// </summary>
         public void UpdateBaseline(bool bRestart)
         {
             try
             {
+                GetSnapshotKeyByName(BASELINE_NAME);
                 Refet.Save(REF_ACTION.REF_ACTION_UPDATE, BASELINE_NAME, "", -1, bRestart);
             }
             catch (RefetNetExceptionSnapshotNotFound)
@@ -740,12 +750,13 @@ namespace SmartRecoveryNet
             }
             catch (COMException exception)
             {
-                // On an RPC error the connection is rebuilt and no exception reaches the caller.
+                // On an RPC error the connection is rebuilt and the password set again on it.
                 // Other COM errors are rethrown.
                 if (exception.ErrorCode == RefetNet.RPC_ERROR_CODE)
                 {
                     InitRefetClass();
                     System.Diagnostics.Debug.WriteLine("RPC Error");
+                    Refet.Configuration.Password = newPassword;
                 }
                 else
                 {
@@ -961,11 +972,13 @@ namespace SmartRecoveryNet
         {
             try
             {
-                RegistryKey item = GetUninstallRegistryKey();
-                // A value of another type fails the cast and, like any registry error, yields null
-                // after logging.
-                if (item != null) return (string)item.GetValue(valueName);
-                return null;
+                using (RegistryKey item = GetUninstallRegistryKey())
+                {
+                    // A value of another type fails the cast and, like any registry error, yields null
+                    // after logging.
+                    if (item != null) return (string)item.GetValue(valueName);
+                    return null;
+                }
             }
             catch (Exception exception)
             {
@@ -1111,8 +1124,8 @@ namespace SmartRecoveryNet
         {
             try
             {
-                RegistryKey item = GetUninstallRegistryKey();
-                return (item != null && item.GetValue("ProductGuid") != null);
+                using (RegistryKey item = GetUninstallRegistryKey())
+                    return (item != null && item.GetValue("ProductGuid") != null);
             }
             catch (Exception exception)
             {

@@ -51,6 +51,7 @@ namespace SmartRecoveryNet
         #region Methods
         public void SetClientWindowHandle(IntPtr clietnhWnd)
         {
+            _windowName = null;
             _hWnd = clietnhWnd;
         }
 
@@ -92,10 +93,10 @@ namespace SmartRecoveryNet
         {
             try
             {
-                // The handle is looked up again by title on every send, so a receiver window that
-                // was recreated is still found; a handle passed directly is replaced by this
-                // lookup.
-                SetClientWindowHandle(_windowName);
+                // A receiver set by title is looked up again on every send, so a window that was
+                // recreated is still found; a handle passed directly is used as it is.
+                if (_windowName != null)
+                    SetClientWindowHandle(_windowName);
                 if (_hWnd == IntPtr.Zero)
                     throw new Exception("client handle is 0");
                 IntPtr msg;

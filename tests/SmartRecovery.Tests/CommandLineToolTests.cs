@@ -70,6 +70,9 @@ namespace SmartRecovery.Tests
                 Assert.Equal(0, Run(Tool, operation, "-p=").Item1);
                 Assert.True(RecoveryModuleState.Load().Point(0).Date > before, operation);
             }
+            RecoveryModuleState.Change(s => s.Point(0).Name = "First Setup-Acti");
+            Assert.Equal(0, Run(Tool, "--baseline=update", "-p=").Item1);
+            Assert.Equal("First Setup-Acti", RecoveryModuleState.Load().Point(0).Name);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using OUTPROCSITELib;
 using Refetched;
 
@@ -6,8 +7,9 @@ namespace SmartRecovery.Tests
 {
     /// <summary>
     /// A test's own IRefetch, set on RefetNet's _refet: the stand-in's behaviour, with the edition,
-    /// the licence state and text under the test's control, and the keys and options that reach
-    /// Recover, Uninstall, Save and SaveEx recorded instead of carried out.
+    /// the licence state and text, and an RPC error on setting the password, under the test's
+    /// control, and the keys and options that reach Recover, Uninstall, Save and SaveEx recorded
+    /// instead of carried out.
     /// </summary>
     class FakeRefetch : IRefetch, Configuration
     {
@@ -18,6 +20,7 @@ namespace SmartRecovery.Tests
         public int MaxRpCount { get; set; } = RecoveryModule.MaxRpCount;
         public REF_TRIAL Trial { get; set; } = REF_TRIAL.REF_TRIAL_UNREGISTERED;
         public string RegisterInfo { get; set; } = "";
+        public bool RpcError { get; set; }
 
         Configuration IRefetch.Configuration { get { return this; } }
         public PartitionInfo PartInfo { get { return module.PartInfo; } }
@@ -32,7 +35,7 @@ namespace SmartRecovery.Tests
         public void Save(REF_ACTION action, string name, string detail, int key, bool restart) { Calls.Add("Save " + key); }
         public void SaveEx(REF_ACTION action, string name, string detail, int key, uint option) { Calls.Add("SaveEx " + key + " " + option); }
 
-        public string Password { set { configuration.Password = value; } }
+        public string Password { set { if (RpcError) throw new COMException("RPC", SmartRecoveryNet.RefetNet.RPC_ERROR_CODE); configuration.Password = value; } }
         public REF_CONF_RM Remode { get { return configuration.Remode; } }
         public int ProtectAreaWarningScale { get { return configuration.ProtectAreaWarningScale; } set { configuration.ProtectAreaWarningScale = value; } }
         public void SetRemode(REF_CONF_RM mode, object days) { configuration.SetRemode(mode, days); }

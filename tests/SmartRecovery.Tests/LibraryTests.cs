@@ -155,6 +155,14 @@ namespace SmartRecovery.Tests
         }
 
         [Fact]
+        public void ChangePassAfterAnRpcErrorReconnectsAndSetsThePassword()
+        {
+            Fake().RpcError = true;
+            net.ChangePass("abc");
+            Assert.True(new RecoveryModule().CheckPassword("abc"));
+        }
+
+        [Fact]
         public void ClosestDateKeepsTheEarlierPointOnATie()
         {
             var points = Dated("A", "B");
