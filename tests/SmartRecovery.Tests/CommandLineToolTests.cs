@@ -83,6 +83,8 @@ namespace SmartRecovery.Tests
             Assert.Equal(0, Run(Tool, "--schedule=suspend", "-p=").Item1);
             Assert.Contains("Recovery status: Manual restore", Run(Tool, "--schedule").Item2);
             Assert.Equal("MessageAuto\nMessageManual", Read("ChannelRestoreModeChanged.txt").Replace("\r", ""));
+            Assert.Equal(0, Run(Tool, "--schedule=weekly", "-p=").Item1);
+            Assert.Contains("Recovery status: Auto restore", Run(Tool, "--schedule").Item2);
         }
 
         [Fact]

@@ -32,6 +32,9 @@ namespace SmartRecovery.Tests
             Assert.Contains("Auto restore", Run(Tool2, "-scheduleGet").Item2);
             Assert.Equal(0, Run(Tool2, "-password=", "-warninglevel", "20").Item1);
             Assert.Equal(20, RecoveryModuleState.Load().WarningScale);
+            Assert.Equal(0, Run(Tool2, "-warninglevel", "30", "-password=").Item1);
+            Assert.Equal(30, RecoveryModuleState.Load().WarningScale);
+            Assert.Contains("Warning level: 30%", Run(Tool2, "-warninglevel=").Item2);
             Assert.Equal(0, Run(Tool2, "-changepass", "-newpass=abc", "-password=").Item1);
             Assert.Equal(2, Run(Tool2, "-register", "-orgname=X", "-serialcode=Y").Item1);
             Assert.Equal(1, Run(Tool2, "-help").Item1);
@@ -53,6 +56,7 @@ namespace SmartRecovery.Tests
         {
             Assert.Equal(0, Run(Tool2, "-detectWindowsUpdate=1", "-password=").Item1);
             Assert.Equal(5, Run(Tool2, "-detectWindowsUpdate=1", "-password=x").Item1);
+            Assert.Equal(3, Run(Tool2, "-detectWindowsUpdate=2", "-password=").Item1);
         }
 
         [Fact]

@@ -110,7 +110,7 @@ namespace SmartRecoveryCommandLineTool
         }
 
 
-        private EnumRecOperation recOperation;
+        private EnumRecOperation recOperation = EnumRecOperation.Unknown;
         public EnumRecOperation RecOperation
         {
             get { return recOperation; }
@@ -331,7 +331,7 @@ namespace SmartRecoveryCommandLineTool
             opts.Add("changepass", "", val => newPass = true);
 
 
-            opts.Add("warninglevel=", "", val => warninLeverCommand = true);
+            opts.Add("warninglevel=", "", val => { warninLeverCommand = true; this.warningScale = val; });
 
             // schedule options
             opts.Add("setSchedule", "", val => schedule = true);// basic
@@ -362,7 +362,7 @@ namespace SmartRecoveryCommandLineTool
             opts.Add("orgname=", "", val => this.orgName = val);
             opts.Add("serialcode=", "", val => this.serialCode = val);
 
-            opts.Add("detectWindowsUpdate=", "", val => action = "detectwindowsupdate");
+            opts.Add("detectWindowsUpdate=", "", val => { action = "detectwindowsupdate"; DetectWindowsUpdate(val); });
 
             opts.Add("scheduleGet", "", val => action = "scheduleGet");
 
@@ -479,17 +479,9 @@ namespace SmartRecoveryCommandLineTool
             }
             else if (warninLeverCommand)
             {
-                // The level is taken positionally as the last argument, not from the option's
-                // value. For "tool.exe -warninglevel=80" the last argument is the whole
-                // "-warninglevel=80" string.
-                var argsArr = Environment.GetCommandLineArgs();
-
+                // The level is the option's value ("-warninglevel 80" or "-warninglevel=80"); an
+                // empty value ("-warninglevel=") asks for the current level.
                 RefetNet refetNetTmp = RefetNet.Instance;
-                if (argsArr.Length > 1)
-                {
-                    this.warningScale = argsArr[argsArr.Length - 1];
-                }
-               
 
                 // Checked here during parsing so that an uninstalled product is reported before
                 // Main's own state check runs.

@@ -111,6 +111,7 @@ namespace SmartRecoveryCommandLineTool
                         switch (SmartRecoveryNet.RefetNet.Instance.GlobalConfiguration.Remode)
                         {
                             case REF_CONF_RM.REF_CONF_RM_AUTO:
+                            case REF_CONF_RM.REF_CONF_RM_SCHEDULE:
                                 log.Info("Recovery status: Auto restore");
                                 break;
                             case REF_CONF_RM.REF_CONF_RM_MANUAL:
@@ -399,6 +400,7 @@ namespace SmartRecoveryCommandLineTool
                 switch (SmartRecoveryNet.RefetNet.Instance.GlobalConfiguration.Remode)
                 { 
                     case REF_CONF_RM.REF_CONF_RM_AUTO:
+                    case REF_CONF_RM.REF_CONF_RM_SCHEDULE:
                         remode = "MessageAuto";
                         break;
                     case REF_CONF_RM.REF_CONF_RM_MANUAL:
