@@ -18,9 +18,9 @@ namespace SmartRecovery.Tests
     {
         static readonly string Root = FindRoot();
         static readonly string Configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;
-        public static readonly string Tool = Exe("002_SmartRecoveryCommandLineTool", "SmartRecoveryCommandLineTool");
-        public static readonly string Tool2 = Exe("002_SmartRecoveryCommandLineTool.2", "SmartRecoveryCommandLineTool.2");
-        public static readonly string Changer = Exe("004_WindowsUpdateStatusChanger", "WindowsUpdateStatusChanger");
+        public static readonly string Tool = Exe("SmartRecoveryCommandLineTool", "SmartRecoveryCommandLineTool");
+        public static readonly string Tool2 = Exe("SmartRecoveryCommandLineTool.2", "SmartRecoveryCommandLineTool.2");
+        public static readonly string Changer = Exe("WindowsUpdateStatusChanger", "WindowsUpdateStatusChanger");
 
         static string FindRoot()
         {
