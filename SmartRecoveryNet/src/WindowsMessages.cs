@@ -49,10 +49,10 @@ namespace SmartRecoveryNet
         #endregion
 
         #region Methods
-        public void SetClientWindowHandle(IntPtr clietnhWnd)
+        public void SetClientWindowHandle(IntPtr clientHWnd)
         {
             _windowName = null;
-            _hWnd = clietnhWnd;
+            _hWnd = clientHWnd;
         }
 
         public void SetClientWindowHandle(string windowName)

@@ -294,7 +294,7 @@ namespace SmartRecoveryCommandLineTool
             bool baseLine = false;
             bool newPass = false;
 
-            bool warninLeverCommand = false;
+            bool warningLevelCommand = false;
 
             bool schedule = false;
 
@@ -331,7 +331,7 @@ namespace SmartRecoveryCommandLineTool
             opts.Add("changepass", "", val => newPass = true);
 
 
-            opts.Add("warninglevel=", "", val => { warninLeverCommand = true; this.warningScale = val; });
+            opts.Add("warninglevel=", "", val => { warningLevelCommand = true; this.warningScale = val; });
 
             // schedule options
             opts.Add("setSchedule", "", val => schedule = true);// basic
@@ -477,7 +477,7 @@ namespace SmartRecoveryCommandLineTool
             {
                 recOperation = EnumRecOperation.SnapshotList;
             }
-            else if (warninLeverCommand)
+            else if (warningLevelCommand)
             {
                 // The level is the option's value ("-warninglevel 80" or "-warninglevel=80"); an
                 // empty value ("-warninglevel=") asks for the current level.
@@ -525,7 +525,7 @@ namespace SmartRecoveryCommandLineTool
                 try
                 {
                     string defVersion = SmartRecoveryNet.RefetNet.Instance.VersionInfo;
-                    string readVersion = SmartRecoveryCommandLineTool.Helpers.DllHepler.GetVersion(defVersion); // get dll version using function from dll
+                    string readVersion = SmartRecoveryCommandLineTool.Helpers.DllHelper.GetVersion(defVersion); // get dll version using function from dll
                     log.Info(readVersion);
                     // Version is handled entirely during parsing: the process exits here with 0 or
                     // 1, so Main's switch never runs for it.

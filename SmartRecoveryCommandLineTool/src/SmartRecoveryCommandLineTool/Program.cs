@@ -89,7 +89,7 @@ namespace SmartRecoveryCommandLineTool
 
                     case CommandLineOptions.EnumRecOperation.BaseLine:
                         Login();
-                        Baseline1();
+                        Baseline();
                         exitCode = 0;
                         log.Info("Operation succeed");
                         break;
@@ -328,7 +328,7 @@ namespace SmartRecoveryCommandLineTool
                 !cmdLine.NoRestart);
         }
 
-        private static void Baseline1()
+        private static void Baseline()
         {
             if (cmdLine.BaselineOperation == CommandLineOptions.EnumBaselineOperation.Update)
             {

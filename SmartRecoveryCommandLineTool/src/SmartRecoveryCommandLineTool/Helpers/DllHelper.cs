@@ -3,7 +3,7 @@ using SmartRecoveryNet;
 
 namespace SmartRecoveryCommandLineTool.Helpers
 {
-    public static class DllHepler
+    public static class DllHelper
     {
         /// <summary>
         /// The file version of the DLL that implements the recovery module (the assembly of
