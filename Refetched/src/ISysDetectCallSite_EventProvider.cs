@@ -40,33 +40,33 @@ namespace Refetched
         (byte) 75
       });
       this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
-      this.m_ConnectionPoint = (IConnectionPoint) ppCP;
+      this.m_ConnectionPoint = ppCP;
       this.m_aEventSinkHelpers = new ArrayList();
     }
 
     public void add_OnWindowsUpdate(ISysDetectCallSite_OnWindowsUpdateEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_ConnectionPoint == null)
           this.Init();
         ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
         int pdwCookie;
-        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        this.m_ConnectionPoint.Advise(callSiteSinkHelper, out pdwCookie);
         callSiteSinkHelper.m_dwCookie = pdwCookie;
         callSiteSinkHelper.m_OnWindowsUpdateDelegate = handler;
-        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+        this.m_aEventSinkHelpers.Add(callSiteSinkHelper);
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
     public void remove_OnWindowsUpdate(ISysDetectCallSite_OnWindowsUpdateEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_aEventSinkHelpers == null)
@@ -79,7 +79,7 @@ namespace Refetched
         while (true)
         {
           aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
-          if (aEventSinkHelper.m_OnWindowsUpdateDelegate != null && aEventSinkHelper.m_OnWindowsUpdateDelegate.Equals((object) handler))
+          if (aEventSinkHelper.m_OnWindowsUpdateDelegate != null && aEventSinkHelper.m_OnWindowsUpdateDelegate.Equals(handler))
             break;
           ++index;
           if (index >= count)
@@ -89,39 +89,39 @@ namespace Refetched
         this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
         if (count > 1)
           return;
-        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-        this.m_ConnectionPoint = (IConnectionPoint) null;
-        this.m_aEventSinkHelpers = (ArrayList) null;
+        Marshal.ReleaseComObject(this.m_ConnectionPoint);
+        this.m_ConnectionPoint = null;
+        this.m_aEventSinkHelpers = null;
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
     public void add_OnInstallation(ISysDetectCallSite_OnInstallationEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_ConnectionPoint == null)
           this.Init();
         ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
         int pdwCookie;
-        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        this.m_ConnectionPoint.Advise(callSiteSinkHelper, out pdwCookie);
         callSiteSinkHelper.m_dwCookie = pdwCookie;
         callSiteSinkHelper.m_OnInstallationDelegate = handler;
-        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+        this.m_aEventSinkHelpers.Add(callSiteSinkHelper);
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
     public void remove_OnInstallation(ISysDetectCallSite_OnInstallationEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_aEventSinkHelpers == null)
@@ -134,7 +134,7 @@ namespace Refetched
         while (true)
         {
           aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
-          if (aEventSinkHelper.m_OnInstallationDelegate != null && aEventSinkHelper.m_OnInstallationDelegate.Equals((object) handler))
+          if (aEventSinkHelper.m_OnInstallationDelegate != null && aEventSinkHelper.m_OnInstallationDelegate.Equals(handler))
             break;
           ++index;
           if (index >= count)
@@ -144,39 +144,39 @@ namespace Refetched
         this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
         if (count > 1)
           return;
-        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-        this.m_ConnectionPoint = (IConnectionPoint) null;
-        this.m_aEventSinkHelpers = (ArrayList) null;
+        Marshal.ReleaseComObject(this.m_ConnectionPoint);
+        this.m_ConnectionPoint = null;
+        this.m_aEventSinkHelpers = null;
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
     public void add_OnFileChanged(ISysDetectCallSite_OnFileChangedEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_ConnectionPoint == null)
           this.Init();
         ISysDetectCallSite_SinkHelper callSiteSinkHelper = new ISysDetectCallSite_SinkHelper();
         int pdwCookie;
-        this.m_ConnectionPoint.Advise((object) callSiteSinkHelper, out pdwCookie);
+        this.m_ConnectionPoint.Advise(callSiteSinkHelper, out pdwCookie);
         callSiteSinkHelper.m_dwCookie = pdwCookie;
         callSiteSinkHelper.m_OnFileChangedDelegate = handler;
-        this.m_aEventSinkHelpers.Add((object) callSiteSinkHelper);
+        this.m_aEventSinkHelpers.Add(callSiteSinkHelper);
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
     public void remove_OnFileChanged(ISysDetectCallSite_OnFileChangedEventHandler handler)
     {
-      Monitor.Enter((object) this);
+      Monitor.Enter(this);
       try
       {
         if (this.m_aEventSinkHelpers == null)
@@ -189,7 +189,7 @@ namespace Refetched
         while (true)
         {
           aEventSinkHelper = (ISysDetectCallSite_SinkHelper) this.m_aEventSinkHelpers[index];
-          if (aEventSinkHelper.m_OnFileChangedDelegate != null && aEventSinkHelper.m_OnFileChangedDelegate.Equals((object) handler))
+          if (aEventSinkHelper.m_OnFileChangedDelegate != null && aEventSinkHelper.m_OnFileChangedDelegate.Equals(handler))
             break;
           ++index;
           if (index >= count)
@@ -199,13 +199,13 @@ namespace Refetched
         this.m_ConnectionPoint.Unadvise(aEventSinkHelper.m_dwCookie);
         if (count > 1)
           return;
-        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-        this.m_ConnectionPoint = (IConnectionPoint) null;
-        this.m_aEventSinkHelpers = (ArrayList) null;
+        Marshal.ReleaseComObject(this.m_ConnectionPoint);
+        this.m_ConnectionPoint = null;
+        this.m_aEventSinkHelpers = null;
       }
       finally
       {
-        Monitor.Exit((object) this);
+        Monitor.Exit(this);
       }
     }
 
@@ -218,8 +218,8 @@ namespace Refetched
     [DebuggerNonUserCode]
     public void Dispose()
     {
-      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke((object) this, null);
-      GC.SuppressFinalize((object) this);
+      typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+      GC.SuppressFinalize(this);
     }
   }
 }

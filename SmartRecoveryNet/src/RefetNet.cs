@@ -389,7 +389,6 @@ namespace SmartRecoveryNet
                 // replaced.
                 eventWaitHandleRefetReady.Reset();
         
-                Exception exc = null;
                 currentTry = 0;
 
                 while (currentTry < tries)
@@ -476,9 +475,6 @@ namespace SmartRecoveryNet
         /// </summary>
         public static void BeforeStratUsingRefet()
         {
-            var osInfo = Environment.OSVersion;
-            var version = osInfo.Version;
-
             Process process = new Process();
             process.StartInfo.FileName = string.Format("{0}\\{1}", Environment.SystemDirectory, "sc.exe");
             process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -515,9 +511,6 @@ namespace SmartRecoveryNet
         /// </summary>
         public static void AfterUsingRefet()
         {
-            var osInfo = Environment.OSVersion;
-            var version = osInfo.Version;
-
             Process process = new Process();
             process.StartInfo.FileName = string.Format("{0}\\{1}", GetUninstallRegistryValue("InstallLocation"), "\\yistart.exe");
             process.StartInfo.Arguments = "/stop";

@@ -40,7 +40,6 @@ namespace SmartRecoveryNet
 
         private string CByteArrayToString(byte[] byteData)
         {
-            System.IO.Stream stream = new System.IO.MemoryStream(byteData);
             return Encoding.UTF8.GetString(byteData).Replace("\0", string.Empty);
         }
         private string CByteArrayToString(sbyte[] source)

@@ -100,10 +100,10 @@ namespace SmartRecoveryNet
                 if (_hWnd == IntPtr.Zero)
                     throw new Exception("client handle is 0");
                 IntPtr msg;
-                bool retVal = _windowsMessages.TryGetValue(srCommandType.ToString(), out msg);
+                _windowsMessages.TryGetValue(srCommandType.ToString(), out msg);
                 // The value travels in wParam with lParam 0. SendMessage waits until the receiving
                 // window has handled the message.
-                int res = SendMessage((int)_hWnd, (int)msg, value, 0);
+                SendMessage((int)_hWnd, (int)msg, value, 0);
             }
             catch (Exception ex)
             {

@@ -481,11 +481,10 @@ namespace SmartRecoveryCommandLineTool
             {
                 // The level is the option's value ("-warninglevel 80" or "-warninglevel=80"); an
                 // empty value ("-warninglevel=") asks for the current level.
-                RefetNet refetNetTmp = RefetNet.Instance;
 
                 // Checked here during parsing so that an uninstalled product is reported before
                 // Main's own state check runs.
-                if (refetNetTmp.State != REF_STATE.REF_S_DONE)
+                if (RefetNet.Instance.State != REF_STATE.REF_S_DONE)
                 {
                     log.Info(new RefetMessage().GetMessage(RefetMessage.BackgroundRefetNotInstalled));
                     throw new Exception(new RefetMessage().GetMessage(RefetMessage.BackgroundRefetNotInstalled));
