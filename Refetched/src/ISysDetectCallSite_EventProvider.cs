@@ -20,25 +20,7 @@ namespace Refetched
     private void Init()
     {
       IConnectionPoint ppCP = null;
-      Guid guid = new Guid(new byte[16]
-      {
-        (byte) 215,
-        (byte) 235,
-        (byte) 233,
-        (byte) 88,
-        (byte) 105,
-        (byte) 66,
-        (byte) 161,
-        (byte) 64,
-        (byte) 184,
-        (byte) 148,
-        (byte) 176,
-        (byte) 183,
-        (byte) 49,
-        (byte) 199,
-        (byte) 129,
-        (byte) 75
-      });
+      Guid guid = typeof(ISysDetectCallSite).GUID;
       this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
       this.m_ConnectionPoint = ppCP;
       this.m_aEventSinkHelpers = new ArrayList();

@@ -700,13 +700,13 @@ namespace SmartRecoveryNet
             try
             {
                 GetSnapshotKeyByName(BASELINE_NAME);
-                Refet.Save(REF_ACTION.REF_ACTION_UPDATE, BASELINE_NAME, "", -1, bRestart);
+                Refet.Save(REF_ACTION.REF_ACTION_UPDATE, BASELINE_NAME, "", (int)REFRPKEY.REFRPKEY_ANYBODY, bRestart);
             }
             catch (RefetNetExceptionSnapshotNotFound)
             {
                 try
                 {
-                    Refet.Save(REF_ACTION.REF_ACTION_UPDATE, BASELINE_NAME_ACTI, "", -1, bRestart);
+                    Refet.Save(REF_ACTION.REF_ACTION_UPDATE, BASELINE_NAME_ACTI, "", (int)REFRPKEY.REFRPKEY_ANYBODY, bRestart);
                 }
                 catch (Exception e)
                 {
@@ -818,9 +818,8 @@ namespace SmartRecoveryNet
                     Uninstall(Refet.RecoveryPoint.Count - 1, bRestart);
                     break;
                 case RestoreSpecialKeys.ToCurrent:
-                    // -1 is the same value as REFRPKEY_ANYBODY. Values outside the enum do
-                    // nothing.
-                    Uninstall(-1, bRestart);
+                    // Values outside the enum do nothing.
+                    Uninstall((int)REFRPKEY.REFRPKEY_ANYBODY, bRestart);
                     break;
                 default:
                     break;

@@ -65,7 +65,7 @@ namespace SmartRecoveryCommandLineTool
 
                 // Any nonzero state is treated as not installed, so every operation, read-only
                 // queries included, stops here with exit code 4.
-                if ( refetNet.State != 0 ) 
+                if ( refetNet.State != REF_STATE.REF_S_DONE ) 
                     throw new Exception("Recovery failed to load.\nNot installed?");
 
                 // Every operation that changes state logs in first with the admin password;
